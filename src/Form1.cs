@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
@@ -298,6 +299,13 @@ namespace koShutdown
     {
       this.progressBar1.Visible = false;
       this.SystemShutdown();
+    }
+
+    private void SystemShutdown()
+    {
+      // The timer stops so that the logoff is requested once.
+      this.timer1.Enabled = false;
+      Process.Start("shutdown", "/l");
     }
 
     private void lesen()
