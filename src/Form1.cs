@@ -332,7 +332,7 @@ namespace koShutdown
       // The value is stored under HKCU\Software\KwikOff as "koLO", and lesen reads it back on the
       // next start.
       Form1.dauer = Form1.dauer_neu;
-      Registry.CurrentUser.CreateSubKey("Software\\KwikOff");
+      Registry.CurrentUser.CreateSubKey("Software\\KwikOff").Close();
       RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("Software\\KwikOff");
       registryKey.SetValue("koLO", Form1.dauer);
       registryKey.Close();
