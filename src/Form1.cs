@@ -47,15 +47,15 @@ namespace koShutdown
     public Form1()
     {
       // If InitializeComponent throws, the partly built form is disposed.
-      bool flag = false;
+      bool initialized = false;
       try
       {
         this.InitializeComponent();
-        flag = true;
+        initialized = true;
       }
       finally
       {
-        if (!flag)
+        if (!initialized)
           base.Dispose(true);
       }
     }
