@@ -62,10 +62,9 @@ namespace koShutdown
 
     private void DisposeComponents()
     {
-      IContainer components = this.components;
-      if (components == null)
+      if (this.components == null)
         return;
-      components.Dispose();
+      this.components.Dispose();
     }
 
     private void InitializeComponent()
@@ -359,10 +358,9 @@ namespace koShutdown
       this.progressBar1.Maximum = Form1.dauer_neu;
       this.progressBar1.Value = Form1.dauer_neu;
       this.progressBar1.Refresh();
-      int num = this.i;
-      if (num <= Form1.dauer_neu - 1)
+      if (this.i <= Form1.dauer_neu - 1)
       {
-        this.i = num + 1;
+        this.i = this.i + 1;
         // For example, with dauer_neu = 90 and i = 5, remaining is 85, which shows as "1 min. 25
         // sec.".
         int remaining = Form1.dauer_neu - this.i;
